@@ -110,9 +110,9 @@ public class LogicScript : MonoBehaviour
         if (globalWindX != 0 || globalWindY != 0)
         {
             
-            GameObject[] rings = GameObject.FindGameObjectsWithTag("Ring");
+            GameObject[] driftRings = GameObject.FindGameObjectsWithTag("Ring");
 
-            foreach (var ring in rings)
+            foreach (var ring in driftRings)
             {
 
                 // Only free rings drift, so a selected ring holds its place until it is popped.
