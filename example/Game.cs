@@ -93,7 +93,8 @@ public static class Game
         return true;
     }
 
-    static RingLogic[] Rings() =>
+    /// <summary>The rings in the scene, in the order that the listing numbers them.</summary>
+    public static RingLogic[] Rings() =>
         GameObject.FindGameObjectsWithTag("Ring").Select(o => o.GetComponent<RingLogic>()).ToArray();
 
     static void PrintState()

@@ -8,9 +8,6 @@ using Xunit;
 
 public class GameTests
 {
-    static RingLogic[] Rings() =>
-        GameObject.FindGameObjectsWithTag("Ring").Select(o => o.GetComponent<RingLogic>()).ToArray();
-
     static GameObject[] Tagged(string tag) => GameObject.FindGameObjectsWithTag(tag);
 
     static LogicScript Title()
@@ -37,7 +34,7 @@ public class GameTests
 
         float x = 5 * 16 / 9f * 0.35f;
         var places = new[] { (-x, 1.25f), (0, 2.5f), (x, 1.25f), (x, -1.25f), (0, -2.5f), (-x, -1.25f) };
-        RingLogic[] rings = Rings();
+        RingLogic[] rings = Game.Rings();
         Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, rings.Select(r => r.ringColor));
         for (int i = 0; i < 6; i++)
         {
@@ -50,7 +47,7 @@ public class GameTests
         Assert.Equal(new Color(1, 0, 0, 60 / 255f), logic.timeBar.GetComponent<Image>().color);
 
         Game.Play("frames 30");
-        Assert.Equal(rings.Select(r => r.transform.position), Rings().Select(r => r.transform.position));
+        Assert.Equal(rings.Select(r => r.transform.position), Game.Rings().Select(r => r.transform.position));
         Assert.Equal(500, logic.playerTime);
     }
 
@@ -63,7 +60,7 @@ public class GameTests
 
         Game.Play("left 960 810");
         Game.Play("left 960 810");
-        Assert.Equal(new[] { 1, -2, 3, 4, 5, 6 }, Rings().Select(r => r.ringColor));
+        Assert.Equal(new[] { 1, -2, 3, 4, 5, 6 }, Game.Rings().Select(r => r.ringColor));
         GameObject[] brackets = Tagged("Bracket");
         Assert.Equal(2, brackets.Length);
         Assert.Equal(new Vector3(-1, -1, 1), brackets[1].transform.localScale);
@@ -86,7 +83,7 @@ public class GameTests
         Assert.Equal(12, Tagged("Bracket").Length);
         Game.Play("right");
 
-        Assert.Empty(Rings());
+        Assert.Empty(Game.Rings());
         Assert.Empty(Tagged("Bracket"));
         Assert.Equal(Enumerable.Range(1, 6).Select(logic.getRingColor),
             Tagged("Explosion").Select(e => e.GetComponent<ParticleSystem>().startColor));
@@ -105,7 +102,7 @@ public class GameTests
     {
         LogicScript logic = StartRound();
         Game.Play("left 960 270");
-        RingLogic[] rings = Rings();
+        RingLogic[] rings = Game.Rings();
         Vector3[] before = rings.Select(r => r.transform.position).ToArray();
         Game.Play("frames 60");
         for (int i = 0; i < rings.Length; i++)
@@ -117,11 +114,11 @@ public class GameTests
         }
 
         logic.spawnRate = 1;
-        rings = Rings();
+        rings = Game.Rings();
         rings[0].transform.position = new Vector3(100, 0);
         Game.Play("frames 1");
-        RingLogic[] blownIn = Rings().Except(rings).ToArray();
-        Assert.DoesNotContain(rings[0], Rings());
+        RingLogic[] blownIn = Game.Rings().Except(rings).ToArray();
+        Assert.DoesNotContain(rings[0], Game.Rings());
         float edgeX = 5 * 16 / 9f + 10, edgeY = 5 + 10;
         Assert.Equal((logic.globalWindX != 0 ? 1 : 0) + (logic.globalWindY != 0 ? 1 : 0), blownIn.Length);
         Assert.All(blownIn, r => Assert.True(
@@ -139,7 +136,7 @@ public class GameTests
         LogicScript logic = StartRound();
         logic.ringClickRange = 100;
         Game.Play("left 960 540");
-        int selected = Rings().Count(r => r.ringColor < 0);
+        int selected = Game.Rings().Count(r => r.ringColor < 0);
         float time = logic.playerTime;
         Game.Play("frames 2");
         Assert.Equal(time, logic.playerTime);
@@ -161,14 +158,14 @@ public class GameTests
     {
         LogicScript logic = StartRound();
         Game.Play("left 960 270");
-        Color[] colors = Rings().Select(r => logic.getRingColor(r.ringColor)).ToArray();
+        Color[] colors = Game.Rings().Select(r => logic.getRingColor(r.ringColor)).ToArray();
         logic.spawnRate = int.MaxValue;
         logic.playerTime = -1;
         Game.Play("frames 1");
 
         Assert.Equal(colors, Tagged("Explosion").Skip(1).Select(e => e.GetComponent<ParticleSystem>().startColor));
         Assert.Empty(Tagged("Bracket"));
-        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, Rings().Select(r => r.ringColor));
+        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, Game.Rings().Select(r => r.ringColor));
         Assert.True(logic.title.activeSelf);
         Assert.False(logic.startGame);
         Assert.Equal((0, 0), (logic.globalWindX, logic.globalWindY));
@@ -180,8 +177,8 @@ public class GameTests
     {
         Title();
         Game.Play("middle 1440 540");
-        RingLogic ring = Rings().Last();
-        Assert.Equal(7, Rings().Length);
+        RingLogic ring = Game.Rings().Last();
+        Assert.Equal(7, Game.Rings().Length);
         Assert.Equal(new Vector3(5 * 16 / 9f / 2, 0, 0), ring.transform.position);
         Assert.InRange(ring.ringColor, 1, 6);
     }
@@ -197,7 +194,7 @@ public class GameTests
         Game.Play("scroll -0.1");
         Game.Play("menu Global Ringspeed down");
         Assert.Equal(100, logic.ringSpeed);
-        Assert.All(Rings(), r => Assert.Equal(102, r.hingeJoint2d.motor.motorSpeed));
+        Assert.All(Game.Rings(), r => Assert.Equal(102, r.hingeJoint2d.motor.motorSpeed));
     }
 
     [Fact]
@@ -205,14 +202,14 @@ public class GameTests
     {
         Title();
         Game.Play("menu 2 Ring Speed up");
-        Assert.Equal(new[] { 100f, 101, 100, 100, 100, 100 }, Rings().Select(r => r.hingeJoint2d.motor.motorSpeed));
+        Assert.Equal(new[] { 100f, 101, 100, 100, 100, 100 }, Game.Rings().Select(r => r.hingeJoint2d.motor.motorSpeed));
         Game.Play("menu 2 Ring Speed down");
         Game.Play("menu 2 Ring Speed down");
-        Assert.Equal(99, Rings()[1].hingeJoint2d.motor.motorSpeed);
+        Assert.Equal(99, Game.Rings()[1].hingeJoint2d.motor.motorSpeed);
 
         Game.Play("menu 6 Change Ring Color");
-        Assert.Equal(0, Rings()[5].ringColor);
-        Assert.Equal(new Color(0, 0, 0), Rings()[5].spriterender.color);
+        Assert.Equal(0, Game.Rings()[5].ringColor);
+        Assert.Equal(new Color(0, 0, 0), Game.Rings()[5].spriterender.color);
     }
 
     [Fact]
