@@ -341,10 +341,10 @@ public class LogicScript : MonoBehaviour
         clicked = true;
         Vector3 mousePos = Input.mousePosition;
 
-        float fakePos = screenXtoCameraX(mousePos.x);
-        float fakemPos = screenYtoCameraY(mousePos.y);
+        float clickX = screenXtoCameraX(mousePos.x);
+        float clickY = screenYtoCameraY(mousePos.y);
 
-        LogicScript.mousePos = new Vector3(fakePos, fakemPos);
+        LogicScript.mousePos = new Vector3(clickX, clickY);
 
         GameObject[] rings = GameObject.FindGameObjectsWithTag("Ring");
         foreach (var ring in rings)
@@ -354,10 +354,10 @@ public class LogicScript : MonoBehaviour
             float ringY = ring.transform.position.y;
 
             if(ring.GetComponent<RingLogic>().ringColor > 0 &&
-                ringX > fakePos - ringClickRange &&
-                ringX < fakePos + ringClickRange &&
-                ringY > fakemPos - ringClickRange &&
-                ringY < fakemPos + ringClickRange)
+                ringX > clickX - ringClickRange &&
+                ringX < clickX + ringClickRange &&
+                ringY > clickY - ringClickRange &&
+                ringY < clickY + ringClickRange)
             {
 
                 // Selecting before a round starts clears the score from the round that just ended.
