@@ -239,19 +239,19 @@ public class LogicScript : MonoBehaviour
                 {
                     
                     GameObject[] theRings = GameObject.FindGameObjectsWithTag("Ring");
-                    foreach (GameObject rings in theRings)
+                    foreach (GameObject ring in theRings)
                     {
 
-                        spawnExplosion(rings.transform.position.x, rings.transform.position.y, rings.GetComponent<RingLogic>().ringColor);
-                        Destroy(rings);
+                        spawnExplosion(ring.transform.position.x, ring.transform.position.y, ring.GetComponent<RingLogic>().ringColor);
+                        Destroy(ring);
 
                     }
 
                     GameObject[] theBrackets = GameObject.FindGameObjectsWithTag("Bracket");
-                    foreach (GameObject brackets in theBrackets)
+                    foreach (GameObject bracket in theBrackets)
                     {
 
-                        Destroy(brackets);
+                        Destroy(bracket);
 
                     }
 
@@ -292,10 +292,10 @@ public class LogicScript : MonoBehaviour
         {
 
             GameObject[] theRings = GameObject.FindGameObjectsWithTag("Ring");
-            foreach (GameObject rings in theRings)
+            foreach (GameObject ring in theRings)
             {
 
-                if (rings.GetComponent<RingLogic>().ringColor < 0)
+                if (ring.GetComponent<RingLogic>().ringColor < 0)
                 {
                     title.SetActive(false);
                     if (!startGame)
@@ -312,17 +312,17 @@ public class LogicScript : MonoBehaviour
                     selectedRings = 0;
                     selectedTime = 0;
 
-                    spawnExplosion(rings.transform.position.x, rings.transform.position.y, rings.GetComponent<RingLogic>().ringColor);
-                    Destroy(rings);
+                    spawnExplosion(ring.transform.position.x, ring.transform.position.y, ring.GetComponent<RingLogic>().ringColor);
+                    Destroy(ring);
                 }
 
             }
 
             GameObject[] theBrackets = GameObject.FindGameObjectsWithTag("Bracket");
-            foreach (GameObject brackets in theBrackets)
+            foreach (GameObject bracket in theBrackets)
             {
 
-                Destroy(brackets);
+                Destroy(bracket);
 
             }
         }
