@@ -156,8 +156,7 @@ public class LogicScript : MonoBehaviour
             // on the other.
             if (currentWindX > 0)
             {
-                int ranSpawn = Random.Range(0, spawnRate);
-                if (ranSpawn == 0)
+                if (Random.Range(0, spawnRate) == 0)
                 {
                     spawnRing(-cameraX - 10, ((Random.Range(0, 14) - 7) * 2), -6);
                 }
@@ -165,8 +164,7 @@ public class LogicScript : MonoBehaviour
             else if (currentWindX < 0)
             {
 
-                int ranSpawn = Random.Range(0, spawnRate);
-                if (ranSpawn == 0)
+                if (Random.Range(0, spawnRate) == 0)
                 {
                     spawnRing(cameraX + 10, ((Random.Range(0, 14) - 7) * 2), -6);
                 }
@@ -175,16 +173,14 @@ public class LogicScript : MonoBehaviour
 
             if (currentWindY > 0)
             {
-                int ranSpawn = Random.Range(0, spawnRate);
-                if (ranSpawn == 0)
+                if (Random.Range(0, spawnRate) == 0)
                 {
                     spawnRing(((Random.Range(0, 25) - 13) * 2), -cameraY - 10, -6);
                 }
             }
             else if (currentWindY < 0)
             {
-                int ranSpawn = Random.Range(0, spawnRate);
-                if (ranSpawn == 0)
+                if (Random.Range(0, spawnRate) == 0)
                 {
                     spawnRing(((Random.Range(0, 25) - 13) * 2), cameraY + 10, -6);
                 }
@@ -432,18 +428,14 @@ public class LogicScript : MonoBehaviour
     float screenXtoCameraX(float scrX)
     {
 
-        float revX = (scrX - (screenX / 2)) * cameraX / (screenX / 2);
-
-        return revX;
+        return (scrX - (screenX / 2)) * cameraX / (screenX / 2);
     }
 
     float screenYtoCameraY(float scrY)
     {
 
 
-        float revY = (scrY - (screenY / 2)) * cameraY / (screenY / 2);
-
-        return revY;
+        return (scrY - (screenY / 2)) * cameraY / (screenY / 2);
     }
 
     public void spawnBrackets(float ringx, float ringy)
